@@ -1,0 +1,11 @@
+namespace Xdelta
+{
+	public enum AddressMode
+	{
+		Self,
+		Here,
+		Near,
+		Same,
+		Invalid
+	}
+}
