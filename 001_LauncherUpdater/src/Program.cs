@@ -13,6 +13,7 @@ namespace Launcher.Updater {
                 process.WaitForExit();
                 Process installer = Process.Start(installerPath);
                 if (installer == null) return;
+                installer.WaitForExit();
                 File.Delete(installerPath);
             } catch (Exception exception) {
                 File.WriteAllText(Path.Combine(Directory.GetCurrentDirectory(), "exceptions.txt"), exception.ToString());

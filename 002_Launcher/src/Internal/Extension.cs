@@ -61,7 +61,7 @@ public static class Extension
     /// <param name="enumValue">Custom enum to selected attribute.</param>
     /// <returns>Selected attribute form enum.</returns>
     /// <exception cref="ArgumentException">Description</exception>
-    public static T GetAttribute<T>(this Enum enumValue) where T : Attribute
+    public static T GetAttribute<T>(this System.Enum enumValue) where T : Attribute
     {
         return enumValue
                .GetType()

@@ -37,7 +37,7 @@ namespace Launcher.View
         
         private async void GetNews()
         {
-            var content = await Api.GetContent("https://web.simulator.example/pl/feed/");
+            var content = await Api.GetContent(Settings.Default.NewsAddress);
             if (string.IsNullOrEmpty(content))
             {
                 content = Settings.Default.LastNews;

@@ -13,7 +13,7 @@ namespace Launcher.Internal.Model.Api
 {
     public class Api
     {
-        private const string HttpApiAddress = "https://api.simulator.example";
+        private static string HttpApiAddress => Properties.Settings.Default.ApiAddress;
 
         #region ApiMethodEnum
         public enum ApiMethod
@@ -73,7 +73,7 @@ namespace Launcher.Internal.Model.Api
                             HttpApiAddress + "?method=" + apiMethod.EnumName()));
                 }
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 Trace.WriteLine(string.Format("{0}", e.Data));
 
@@ -105,7 +105,7 @@ namespace Launcher.Internal.Model.Api
                             ));
                 }
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 Trace.WriteLine(string.Format("{0}", e.Data));
 
@@ -140,7 +140,7 @@ namespace Launcher.Internal.Model.Api
                             ));
                 }
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 Trace.WriteLine(string.Format("{0}", e.Data));
 
@@ -162,7 +162,7 @@ namespace Launcher.Internal.Model.Api
                     return response;
                 }
             }
-            catch (Exception e)
+            catch (System.Exception e)
             {
                 Trace.WriteLine(String.Format("{0}",e.Data));
 

@@ -132,9 +132,9 @@ namespace Launcher.Internal.Model.Program
                     }
                 }
                 if (exception != null)
-                    throw new Exception("Failed to download file", exception);
+                    throw new System.Exception("Failed to download file", exception);
                 if (cancelled)
-                    throw new Exception($"Failed to download file (timeout reached: {timeout})");
+                    throw new System.Exception($"Failed to download file (timeout reached: {timeout})");
             }
         }
 
@@ -198,7 +198,7 @@ namespace Launcher.Internal.Model.Program
             // Check selected random mirror accessibility
             if (!Utility.CheckForInternetConnection(new Uri(selectedMirror.Url)))
             {
-                if(mirrors.Count == 1) throw new Exception("No download mirror available");
+                if(mirrors.Count == 1) throw new System.Exception("No download mirror available");
                 mirrors.Remove(selectedMirror);
                 return GetMirrorAddress(mirrors);
             }
@@ -216,17 +216,17 @@ namespace Launcher.Internal.Model.Program
                 var baseDirectory = fileTypes.Equals("gamepack") ? ProgramController.SimulatorUserFiles() : Directory.GetParent(simulator.Path).FullName;
                 var destinationFilePath = Path.Combine(baseDirectory, file.FilePath);
                 if (!IsInsideDirectory(baseDirectory, destinationFilePath))
-                    throw new Exception($"File path is outside of the destination directory: {file.FilePath}");
+                    throw new System.Exception($"File path is outside of the destination directory: {file.FilePath}");
 
                 if (File.Exists(destinationFilePath))
                 {
                     if (Md5Utils.FileMatched(destinationFilePath, file.FileCrc32Hash)) continue;
-                    downloadFilesInfo.Add(@"https://downloads.example/download/" + simulator.Version + "/" + file.FilePath.Replace(@"\\", @"\"), destinationFilePath);
+                    downloadFilesInfo.Add(Properties.Settings.Default.DownloadAddress + simulator.Version + "/" + file.FilePath.Replace(@"\\", @"\"), destinationFilePath);
                     Directory.CreateDirectory(Directory.GetParent(destinationFilePath).FullName);
                 }
                 else
                 {
-                    downloadFilesInfo.Add(@"https://downloads.example/download/" + simulator.Version + "/" + file.FilePath.Replace(@"\\", @"\"), destinationFilePath);
+                    downloadFilesInfo.Add(Properties.Settings.Default.DownloadAddress + simulator.Version + "/" + file.FilePath.Replace(@"\\", @"\"), destinationFilePath);
                     Directory.CreateDirectory(Directory.GetParent(destinationFilePath).FullName);
                 }
             }

@@ -152,6 +152,7 @@ namespace Launcher.Internal.Model.Program
         public static void Log(string log, LogType logType, object data)
         {
             string record = $"[{DateTime.Now}] [{logType}] {log} {(data != null ? JsonConvert.SerializeObject(data) : string.Empty)}{Environment.NewLine}";
+            Directory.CreateDirectory(LogsDirectory());
             File.AppendAllText(Path.Combine(LogsDirectory(), $"Log_{DateTime.Now:yyyy-MM-dd}.txt"), record);
         }
 
@@ -251,7 +252,7 @@ namespace Launcher.Internal.Model.Program
                 simulatorProcess.BeginErrorReadLine();
                 simulatorProcess.BeginOutputReadLine();
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 CustomMessageBox.Show(ex.Message, Application.Current.FindResource("SomethingWrong")?.ToString());
                 Trace.WriteLine($@"{ex.Data}");

@@ -165,8 +165,17 @@ public class User
         Application.Current.Resources.MergedDictionaries.Add(dictionary);
     }
 
+    /// <summary>
+    /// Load user setting from configuration file.
+    /// </summary>
     public void LoadUserSettings()
     {
+        this.SetSaveUserData(Settings.Default.SaveUserData);
+        this.SetLanguage(Settings.Default.Language);
+        this.SetInstallPath(Settings.Default.InstallPath);
+        this.SetLogin(Utility.Rot13(Settings.Default.Login));
+        this.SetPassword(Utility.Rot13(Settings.Default.Password));
+        this.SetShowIntro(Settings.Default.ShowIntro);
     }
 
     /// <summary>
