@@ -4,7 +4,7 @@
 using System;
 using System.IO;
 
-namespace Simulator
+namespace TrainDriver2
 {
     internal static class Program
     {
