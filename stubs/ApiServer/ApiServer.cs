@@ -131,7 +131,7 @@ namespace ApiServer
 
         private string DataFile(string path)
         {
-            return Path.Combine(this.dataFolder, path.Replace('\\', '/'));
+            return Path.Combine(this.dataFolder, path);
         }
 
         private string Call(NameValueCollection query)

@@ -20,7 +20,7 @@ namespace Launcher.Tests
         }
 
         [Fact]
-        public async Task NewerLauncherInstallerIsDownloadedAndRunAfterTheLauncherExits()
+        public async Task LauncherInstallerIsDownloadedThenRunAndDeletedByTheUpdater()
         {
             var controller = new ProgramController();
             controller.GetLauncherRelease();
