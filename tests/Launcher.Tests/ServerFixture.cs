@@ -39,6 +39,23 @@ namespace Launcher.Tests
             return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "launcher-tests", Guid.NewGuid().ToString("N"))).FullName;
         }
 
+        /// <summary>
+        /// Run the call with the API address pointed where nothing answers
+        /// </summary>
+        public static T WithoutServer<T>(Func<T> call)
+        {
+            var apiAddress = Settings.Default.ApiAddress;
+            Settings.Default.ApiAddress = Unreachable;
+            try
+            {
+                return call();
+            }
+            finally
+            {
+                Settings.Default.ApiAddress = apiAddress;
+            }
+        }
+
         public void Dispose()
         {
             this.server.Dispose();

@@ -36,16 +36,7 @@ namespace Launcher.Tests
             ProgramController.User.Token = "0123456789abcdef";
             Assert.Equal(ProgramController.TokenStatus.Inactive, controller.IsValidAccessToken());
 
-            var apiAddress = Settings.Default.ApiAddress;
-            Settings.Default.ApiAddress = ServerFixture.Unreachable;
-            try
-            {
-                Assert.Equal(ProgramController.TokenStatus.Error, controller.IsValidAccessToken());
-            }
-            finally
-            {
-                Settings.Default.ApiAddress = apiAddress;
-            }
+            Assert.Equal(ProgramController.TokenStatus.Error, ServerFixture.WithoutServer(controller.IsValidAccessToken));
         }
 
         [Fact]

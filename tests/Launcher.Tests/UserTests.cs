@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Launcher.Internal.Enum;
 using Launcher.Internal.Model.Program;
 using Launcher.Internal.Model.Types;
-using Launcher.Properties;
 using Xunit;
 
 namespace Launcher.Tests
@@ -53,16 +52,7 @@ namespace Launcher.Tests
                 Assert.Equal(UserStatus.BadPasswordOrInactive, LogIn("Driver", "wrong"));
             Assert.Equal(UserStatus.ApiFlood, LogIn("Driver", "secret"));
 
-            var apiAddress = Settings.Default.ApiAddress;
-            Settings.Default.ApiAddress = ServerFixture.Unreachable;
-            try
-            {
-                Assert.Equal(UserStatus.ServerError, LogIn("Tester", "secret"));
-            }
-            finally
-            {
-                Settings.Default.ApiAddress = apiAddress;
-            }
+            Assert.Equal(UserStatus.ServerError, ServerFixture.WithoutServer(() => LogIn("Tester", "secret")));
         }
     }
 }
