@@ -9,8 +9,12 @@ namespace Launcher.Updater {
                 if (args.Length != 2) return;
                 int pid = int.Parse(args[0]);
                 string installerPath = args[1];
-                Process process = Process.GetProcessById(pid);
-                process.WaitForExit();
+                try {
+                    Process process = Process.GetProcessById(pid);
+                    process.WaitForExit();
+                } catch (ArgumentException) {
+                    // The process has already exited
+                }
                 Process installer = Process.Start(installerPath);
                 if (installer == null) return;
                 installer.WaitForExit();

@@ -66,6 +66,8 @@ namespace Launcher.Tests
             var mirrors = new List<Mirror> { new Mirror("Down", ServerFixture.Unreachable, 1f), chosen };
             Assert.Same(chosen, DownloadController.GetMirrorAddress(mirrors));
             Assert.Equal(new[] { chosen }, mirrors);
+            var idle = new Mirror("Idle", archive, 0f);
+            Assert.Same(idle, DownloadController.GetMirrorAddress(new List<Mirror> { new Mirror("Down", ServerFixture.Unreachable, 1f), idle }));
 
             Assert.Throws<Exception>(() => DownloadController.GetMirrorAddress(new List<Mirror> { new Mirror("Down", ServerFixture.Unreachable, 1f) }));
         }

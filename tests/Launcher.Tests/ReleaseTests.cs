@@ -38,7 +38,7 @@ namespace Launcher.Tests
             File.WriteAllText(executable, string.Empty);
             Settings.Default.InstalledVersions = JsonConvert.SerializeObject(new[]
             {
-                new Simulator("2026.1", true, executable, null),
+                new Simulator("2026.1", true, executable, "2026.1.3"),
                 new Simulator("2025.9", false, executable + ".removed", null)
             });
             var controller = new ProgramController();
@@ -49,6 +49,7 @@ namespace Launcher.Tests
             var installed = ProgramController.Simulators[0];
             Assert.True(installed.IsDefault);
             Assert.Equal(executable, installed.Path);
+            Assert.Equal("2026.1.3", installed.Patch);
             Assert.Equal("2026-11-20", installed.Release.Date);
             Assert.Equal(new[] { 0.7f, 0.3f }, installed.Release.Mirrors.Select(mirror => mirror.BalanceValue));
             Assert.Equal("1.1.0", ProgramController.Simulators[1].Release.MinimalLauncherVersion);

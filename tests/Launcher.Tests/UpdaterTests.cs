@@ -42,6 +42,26 @@ namespace Launcher.Tests
         }
 
         [Fact]
+        public void UpdaterRunsTheInstallerWhenTheLauncherHasAlreadyExited()
+        {
+            var folder = ServerFixture.NewFolder();
+            var installer = Path.Combine(folder, "launcher-setup.exe");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TrainDriver2.exe"), installer);
+            int launcherId;
+            using (var launcher = Process.Start("true"))
+            {
+                launcher.WaitForExit();
+                launcherId = launcher.Id;
+            }
+
+            using (var updater = StartUpdater(folder, $"{launcherId} \"{installer}\""))
+                Assert.True(updater.WaitForExit(10000));
+
+            Assert.True(File.Exists(Path.Combine(folder, "arguments.txt")));
+            Assert.False(File.Exists(installer));
+        }
+
+        [Fact]
         public void UpdaterWithAWrongArgumentCountRunsNothing()
         {
             var folder = ServerFixture.NewFolder();

@@ -46,19 +46,26 @@ namespace Launcher.View
             if (string.IsNullOrEmpty(content)) 
                 return;
             Settings.Default.LastNews = content;
-            var doc = System.Xml.Linq.XDocument.Parse(content);
+            try
+            {
+                var doc = System.Xml.Linq.XDocument.Parse(content);
 
 
-            ListBoxNews.ItemsSource = doc.Descendants("item")
-                .Select(p => new
-                {
-                    Title = p.Element("title").Value,
-                    Url = p.Element("link").Value,
-                    PubDate = DateTime.Parse(p.Element("pubDate").Value)
-                })
-                .Take(15)
-                .ToList();
-            ListBoxNews.Visibility = Visibility.Visible;
+                ListBoxNews.ItemsSource = doc.Descendants("item")
+                    .Select(p => new
+                    {
+                        Title = p.Element("title").Value,
+                        Url = p.Element("link").Value,
+                        PubDate = DateTime.Parse(p.Element("pubDate").Value)
+                    })
+                    .Take(15)
+                    .ToList();
+                ListBoxNews.Visibility = Visibility.Visible;
+            }
+            catch (Exception ex)
+            {
+                ProgramController.Log($"{ex}", LogType.Exception);
+            }
 
         }
 

@@ -183,7 +183,7 @@ namespace Launcher.Internal.Model.Program
         public static Mirror GetMirrorAddress(List<Mirror> mirrors)
         {
             float mirrorBalanceValue = 0;
-            Mirror selectedMirror = new Mirror();
+            Mirror selectedMirror = mirrors.Last();
             double randomNumber = Utility.RandomNumber();
             foreach (var mirror in mirrors)
             {

@@ -19,6 +19,7 @@ public class Simulator
         this.Version = version;
         this.IsDefault = isDefault;
         this.Path = path;
+        this.Patch = patch ?? this.Patch;
     }
 
     public bool Exist()
