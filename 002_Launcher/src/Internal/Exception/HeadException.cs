@@ -16,7 +16,7 @@ public abstract class HeadException : System.ApplicationException
     }
 
     protected HeadException(string message, params object[] args)
-        : this((System.Exception)null, string.Empty, message, args)
+        : this(null, string.Empty, message, args)
     {
     }
 
