@@ -409,7 +409,7 @@ namespace Launcher.Internal.Model.Program
             ApiResponse authResponse = Api.Api.Send(Api.Api.ApiMethod.getTokenStatus, "token", User.Token);
             if (!authResponse.Success)
                 return TokenStatus.Error;
-            return authResponse.RespCode == 10 ? TokenStatus.Active : TokenStatus.Inactive;
+            return authResponse.RespCode == (short)ApiResponseCode.QuerySuccessful ? TokenStatus.Active : TokenStatus.Inactive;
         }
 
         public enum TokenStatus

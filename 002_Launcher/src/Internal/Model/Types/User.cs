@@ -105,7 +105,7 @@ public class User
 
         ApiResponse apiResponse = Api.Api.Authentication(this.Login, this.Password);
 
-        if (apiResponse.RespCode == 10 && apiResponse.Success)
+        if (apiResponse.RespCode == (short)ApiResponseCode.QuerySuccessful && apiResponse.Success)
         {
             this.Token = apiResponse.Message.ToString();
             this.Status = UserStatus.Logged;
@@ -120,7 +120,7 @@ public class User
 
             if (apiGroupsList.Success)
             {
-                if (apiGroupsList.RespCode == 10)
+                if (apiGroupsList.RespCode == (short)ApiResponseCode.QuerySuccessful)
                 {
                     this.Groups = JsonConvert.DeserializeObject<List<int>>(apiGroupsList.Message.ToString());
                 }
@@ -132,15 +132,15 @@ public class User
             {
                 switch (apiResponse.RespCode)
                 {
-                    case 14:
+                    case (short)ApiResponseCode.AuthorizationError:
                         this.Status = UserStatus.BadPasswordOrInactive;
                         break;
 
-                    case 15:
+                    case (short)ApiResponseCode.InputDataError:
                         this.Status = UserStatus.BadUsername;
                         break;
 
-                    case 17:
+                    case (short)ApiResponseCode.TooManyFailedLoginAttempts:
                         this.Status = UserStatus.ApiFlood;
                         break;
 
