@@ -107,10 +107,10 @@ namespace Launcher.View
 
         private void UpdateServerInfo()
         {
-            App.ProgramController.GetServerInformation(out var cargoDriversCount, out var otherDriversCount,
+            App.ProgramController.GetServerInformation(out var trainsCount, out var stationsCount,
                 ComboBoxRegion.SelectedIndex);
             StatusBarTextBlockServerStatus.Text =
-                $@"{cargoDriversCount + otherDriversCount}/{(ComboBoxRegion.SelectedIndex == 0 || ComboBoxRegion.SelectedIndex == 1 ? "200" : "20")} ({otherDriversCount} {Application.Current.FindResource("Stations")} / {cargoDriversCount} {Application.Current.FindResource("Drivers")})";
+                $@"{trainsCount + stationsCount}/{(ComboBoxRegion.SelectedIndex == 0 || ComboBoxRegion.SelectedIndex == 1 ? "200" : "20")} ({stationsCount} {Application.Current.FindResource("Stations")} / {trainsCount} {Application.Current.FindResource("Drivers")})";
         }
 
         private void TokenCheckAsync() => Task.Run(async () =>
@@ -212,11 +212,11 @@ namespace Launcher.View
         /// </summary>
         private void ImageLauncherInformation_MouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
-            var newsWindow = new AboutLauncherWindow(ProgramController.LauncherRelease.ChangeLogs)
+            var aboutLauncherWindow = new AboutLauncherWindow(ProgramController.LauncherRelease.ChangeLogs)
             {
                 Owner = this
             };
-            newsWindow.ShowDialog();
+            aboutLauncherWindow.ShowDialog();
            
         }
 

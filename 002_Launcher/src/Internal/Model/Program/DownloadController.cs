@@ -206,14 +206,14 @@ namespace Launcher.Internal.Model.Program
             return selectedMirror;
         }
 
-        public static async Task<Dictionary<string, string>> CheckFilesIntegration(Simulator simulator, string fileTypes)
+        public static async Task<Dictionary<string, string>> CheckFilesIntegration(Simulator simulator, string fileType)
         {
             var downloadFilesInfo = new Dictionary<string, string>();
 
             foreach (var file in simulator.Release.Files)
             {
-                if (!file.Type.Equals(fileTypes)) continue;
-                var baseDirectory = fileTypes.Equals("gamepack") ? ProgramController.SimulatorUserFiles() : Directory.GetParent(simulator.Path).FullName;
+                if (!file.Type.Equals(fileType)) continue;
+                var baseDirectory = fileType.Equals("gamepack") ? ProgramController.SimulatorUserFiles() : Directory.GetParent(simulator.Path).FullName;
                 var destinationFilePath = Path.Combine(baseDirectory, file.FilePath);
                 if (!IsInsideDirectory(baseDirectory, destinationFilePath))
                     throw new System.Exception($"File path is outside of the destination directory: {file.FilePath}");
