@@ -16,32 +16,32 @@ public static class Extension
     ///     Truncate text in string if starts with the specified string.
     /// </summary>
     /// <param name="value">String value to modified.</param>
-    /// <param name="toCat">Specified string to test.</param>
+    /// <param name="toCut">Specified string to test.</param>
     /// <returns>Truncated string is starts with.</returns>
-    public static string CutPrefix(this string value, string toCat)
+    public static string CutPrefix(this string value, string toCut)
     {
-        if (!value.StartsWith(toCat))
+        if (!value.StartsWith(toCut))
         {
             return value;
         }
 
-        return value.Substring(toCat.Length);
+        return value.Substring(toCut.Length);
     }
 
     /// <summary>
     ///     Truncate text in string if end with the specified string.
     /// </summary>
     /// <param name="value">String value to modified.</param>
-    /// <param name="toCat">Specified string to test.</param>
+    /// <param name="toCut">Specified string to test.</param>
     /// <returns>Truncated string if ends with.</returns>
-    public static string CutSuffix(this string value, string toCat)
+    public static string CutSuffix(this string value, string toCut)
     {
-        if (!value.EndsWith(toCat))
+        if (!value.EndsWith(toCut))
         {
             return value;
         }
 
-        return value.Substring(0, value.Length - toCat.Length);
+        return value.Substring(0, value.Length - toCut.Length);
     }
 
     /// <summary>
@@ -180,7 +180,7 @@ public static class Extension
     /// </summary>
     /// <param name="input">Input string to changed.</param>
     /// <returns>New string with presented keyboard accelerator.</returns>
-    public static string TryAddKeyboardAccellerator(this string input)
+    public static string TryAddKeyboardAccelerator(this string input)
     {
         return input.Contains("_")
             ? input

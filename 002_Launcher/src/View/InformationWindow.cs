@@ -60,25 +60,25 @@ namespace Launcher.View
         public string OkButtonText
         {
             get => this.ButtonOk.Content.ToString();
-            set => this.ButtonOk.Content = value.TryAddKeyboardAccellerator();
+            set => this.ButtonOk.Content = value.TryAddKeyboardAccelerator();
         }
 
         public string CancelButtonText
         {
             get => this.ButtonCancel.Content.ToString();
-            set => this.ButtonCancel.Content = value.TryAddKeyboardAccellerator();
+            set => this.ButtonCancel.Content = value.TryAddKeyboardAccelerator();
         }
 
         public string YesButtonText
         {
             get => this.ButtonYes.Content.ToString();
-            set => this.ButtonYes.Content = value.TryAddKeyboardAccellerator();
+            set => this.ButtonYes.Content = value.TryAddKeyboardAccelerator();
         }
 
         public string NoButtonText
         {
             get => this.ButtonNo.Content.ToString();
-            set => this.ButtonNo.Content = value.TryAddKeyboardAccellerator();
+            set => this.ButtonNo.Content = value.TryAddKeyboardAccelerator();
         }
 
         private void Grid_MouseDown(object sender, MouseButtonEventArgs e)

@@ -189,7 +189,7 @@ namespace Launcher.Internal.Model.Program
                     return;
 
             Simulator defaultSimulator = Simulators.First(x => x.IsDefault.Equals(true));
-            ProcessStartInfo proceccInfo = new ProcessStartInfo
+            ProcessStartInfo processInfo = new ProcessStartInfo
             {
                 FileName = defaultSimulator.Path,
                 WorkingDirectory = Directory.GetParent(defaultSimulator.Path).ToString(),
@@ -225,10 +225,10 @@ namespace Launcher.Internal.Model.Program
                 if (string.IsNullOrEmpty(arg.Value)) arguments += $" {arg.Key}";
                 else arguments += $" {arg.Key} {QuoteArgument(arg.Value)}";
             }
-            proceccInfo.Arguments = arguments;
+            processInfo.Arguments = arguments;
             var simulatorProcess = new Process
             {
-                StartInfo = proceccInfo,
+                StartInfo = processInfo,
                 EnableRaisingEvents = true
             };
             simulatorProcess.OutputDataReceived += delegate(object s, DataReceivedEventArgs e)
