@@ -233,11 +233,9 @@ namespace Launcher.Internal.Model.Program
             };
             simulatorProcess.OutputDataReceived += delegate(object s, DataReceivedEventArgs e)
             {
-                string output = e.Data;
             };
             simulatorProcess.ErrorDataReceived += delegate(object s, DataReceivedEventArgs e)
             {
-                string output = e.Data;
             };
             simulatorProcess.Exited += delegate(object s, EventArgs e)
             {
