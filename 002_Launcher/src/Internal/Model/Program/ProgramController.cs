@@ -231,12 +231,6 @@ namespace Launcher.Internal.Model.Program
                 StartInfo = processInfo,
                 EnableRaisingEvents = true
             };
-            simulatorProcess.OutputDataReceived += delegate(object s, DataReceivedEventArgs e)
-            {
-            };
-            simulatorProcess.ErrorDataReceived += delegate(object s, DataReceivedEventArgs e)
-            {
-            };
             simulatorProcess.Exited += delegate(object s, EventArgs e)
             {
                 SimProcess simProcess = SimulatorProcesses.Single(x => x.Process.Equals(simulatorProcess));
